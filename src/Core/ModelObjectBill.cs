@@ -177,7 +177,7 @@ namespace GarriFen.Core
             if (!string.IsNullOrEmpty(DB_TimeMark_FieldName))
             {
                 //目前程序只有录单保存和录单删除两处操作需要检查TimeMark，需要检查的参数都放到OriDataRow读出的Row对象内了 
-                if (this.DbOperationType != DbOperationType.DbotAdd && this.DbOperationType != DbOperationType.DbotDel)
+                if (this.DbOperationType != DbOperationType.DbotUpd && this.DbOperationType != DbOperationType.DbotDel)
                 {
                     return dResult;
                 }

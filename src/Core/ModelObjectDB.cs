@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using GarriFen.Comm;
-using GarriFen.User;
 using GarriFen.Logging;
 using System.Collections.Generic;
 using GarriFen.Define;
@@ -488,7 +487,7 @@ namespace GarriFen.Core
                         {
                             // This is a flag test, so a property may be marked for more than one
                             // operation.
-                            if ((int)MdbType.MdbIns == ((int)MdbType.MdbIns & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Insert == ((int)ModelDBOprationType.Insert & (int)mdb.MDBType))
                             {
                                 // An empty parameter name falls back to the property name.
                                 strParamName = mdb.InsParamName == string.Empty ? p.Name : mdb.InsParamName;
@@ -498,7 +497,7 @@ namespace GarriFen.Core
                         }
                         else if (data.DbOperationType == DbOperationType.DbotUpd)
                         {
-                            if ((int)MdbType.MdbUpd == ((int)MdbType.MdbUpd & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Edit == ((int)ModelDBOprationType.Edit & (int)mdb.MDBType))
                             {
                                 strParamName = mdb.UpdParamName == string.Empty ? p.Name : mdb.UpdParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -507,7 +506,7 @@ namespace GarriFen.Core
                         }
                         else //删除
                         {
-                            if ((int)MdbType.MdbDel == ((int)MdbType.MdbDel & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Delete == ((int)ModelDBOprationType.Delete & (int)mdb.MDBType))
                             {
                                 strParamName = mdb.DelParamName == string.Empty ? p.Name : mdb.DelParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using GarriFen.Comm;
-using GarriFen.User;
 using GarriFen.Logging;
 using System.Collections.Generic;
 using GarriFen.Define;
@@ -503,7 +502,7 @@ namespace GarriFen.Core
                         {
                             // This is a bit-flag test, so one property can be marked for several
                             // operations at once, for example insert and update.
-                            if ((int)MdbType.MdbIns == ((int)MdbType.MdbIns & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Insert == ((int)ModelDBOprationType.Insert & (int)mdb.MDBType))
                             {
                                 // An empty parameter name falls back to the property name.
                                 strParamName = mdb.InsParamName == string.Empty ? p.Name : mdb.InsParamName;
@@ -513,7 +512,7 @@ namespace GarriFen.Core
                         }
                         else if (data.DbOperationType == DbOperationType.DbotUpd)
                         {
-                            if ((int)MdbType.MdbUpd == ((int)MdbType.MdbUpd & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Edit == ((int)ModelDBOprationType.Edit & (int)mdb.MDBType))
                             {
                                 strParamName = mdb.UpdParamName == string.Empty ? p.Name : mdb.UpdParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -522,7 +521,7 @@ namespace GarriFen.Core
                         }
                         else //删除
                         {
-                            if ((int)MdbType.MdbDel == ((int)MdbType.MdbDel & (int)mdb.MDBType))
+                            if ((int)ModelDBOprationType.Delete == ((int)ModelDBOprationType.Delete & (int)mdb.MDBType))
                             {
                                 strParamName = mdb.DelParamName == string.Empty ? p.Name : mdb.DelParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
