@@ -17,8 +17,7 @@ namespace GarriFen.Core
     /// <summary>
     /// Variant of the base class whose members hide the base ones with "new" instead of overriding
     /// them. These versions run only when the call is made through a ModelObjectDB reference. Its
-    /// Save never runs AfterSaveHandler, and it writes the success log only for the default
-    /// database.
+    /// Save writes the success log only for the default database.
     /// </summary>
     public class ModelObjectDB : ModelObjectDB_Base
     {
@@ -74,6 +73,11 @@ namespace GarriFen.Core
                         result = SaveHeadAndBodyList(listCmd,db, dbConn, idbTran, modeldata);
                         if (!result.Success)
                             throw new ModelDbException(result.Message);
+                    }
+                    result = AfterSaveHandler(dataList, db, dbConn, idbTran,ref listCmd);
+                    if (!result.Success)
+                    {
+                        throw new ModelDbException(result.Message);
                     }
                     idbTran.Commit();
                     result.Success = true;

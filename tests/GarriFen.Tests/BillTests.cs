@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using GarriFen.Comm;
 using GarriFen.Core;
@@ -74,6 +75,41 @@ public class BillTests
             DBResult refused = head.AfterDeleteHandler(other, connection, transaction);
             Assert.False(refused.Success);
             Assert.Equal("refused", refused.Message);
+        }
+    }
+
+    // The after-save procedure runs once per bill number, with the head's business type and user.
+    [Fact]
+    public void AfterSaveRunsOncePerBillNumber()
+    {
+        TestBill first = NewBill("A4"), second = NewBill("A4");
+        DBResult result = new ModelObjectDBBill().Save(new List<ModelObjectBase> { first, second });
+        Assert.True(result.Success, result.Message);
+        const string calls = "select group_concat(concat_ws(' ', YwType, UserCode)) from SysBillProcLog where ProcName='sMsSysAfterSave' and BillNo=@p0";
+        Assert.Equal("A4 U1", Scalar(calls, first.BillNo));
+        Assert.Equal("A4 U1", Scalar(calls, second.BillNo));
+
+        var update = new TestBill { BillNo = first.BillNo, YwType = "A4", LoginUserCode = "U2", DbOperationType = DbOperationType.DbotUpd };
+        result = new ModelObjectDBBill().Save(new List<ModelObjectBase> { update, update });
+        Assert.True(result.Success, result.Message);
+        Assert.Equal("A4 U1,A4 U2", Scalar(calls, first.BillNo));
+    }
+
+    [Fact]
+    public void AFailingAfterSaveRollsTheSaveBack()
+    {
+        var bill = new FailingBill { BillNo = "F4-1", DbOperationType = DbOperationType.DbotIns };
+        DBResult result = new ModelObjectDBBill().Save(bill);
+        Assert.False(result.Success);
+        Assert.Equal("after-save refused", result.Message);
+        Assert.Equal(0L, Scalar("select count(*) from TBill where BillNo=@p0", "F4-1"));
+    }
+
+    class FailingBill : TestBill
+    {
+        public override DBResult AfterSaveHandler(Database db, IDbConnection idbConn, IDbTransaction idbTran, ref List<DbCommand> listCmd)
+        {
+            return new DBResult(false, "after-save refused");
         }
     }
 }
