@@ -12,7 +12,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
         public string Message { get; set; }
         public ICollection<string> Categories { get; set; } = new List<string>();
         public TraceEventType Severity { get; set; } = TraceEventType.Information;
-        public int Priority { get; set; } = -1;
+        public int Priority { get; set; }
     }
 
     public static class Logger

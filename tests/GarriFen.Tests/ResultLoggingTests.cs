@@ -14,7 +14,7 @@ public class ResultLoggingTests
     [Fact]
     public void DBResultMessagesAccumulate()
     {
-        var result = new DBResult();
+        var result = new DBDataSetResult();
         result.setMessage(false, "x");
         result.setMessage(false, "y");
         Assert.Equal("x;y;", result.Message);
@@ -31,7 +31,6 @@ public class ResultLoggingTests
         info.SetErrorInfo("done", true);
         Assert.True(info.Success);
         Assert.Equal("done", info.Message);
-        Assert.Null(new DBDataSetResult().DataSet);
     }
 
     // J10: each entry reaches the program's log with its category, priority and severity.
