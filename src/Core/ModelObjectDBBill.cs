@@ -42,14 +42,17 @@ namespace GarriFen.Core
                         }
                     }
                     //设置子表中的单据号 需要将整个数据结构通过递归检查
-                    foreach (List<ModelObjectBase> p in modeldata.BodyList)
+                    if (modeldata.BodyList != null)
                     {
-                        // Reads the number back from the header rather than using the local, so
-                        // updated bills pass their existing number down to children too.
-                        dbr = SaveBodyListBillNo(p, modelbill.GetBillNoValue().ToString());
-                        if (!dbr.Success)
+                        foreach (List<ModelObjectBase> p in modeldata.BodyList)
                         {
-                            throw new ModelDbException(dbr.Message);
+                            // Reads the number back from the header rather than using the local, so
+                            // updated bills pass their existing number down to children too.
+                            dbr = SaveBodyListBillNo(p, modelbill.GetBillNoValue().ToString());
+                            if (!dbr.Success)
+                            {
+                                throw new ModelDbException(dbr.Message);
+                            }
                         }
                     }
 
@@ -141,12 +144,15 @@ namespace GarriFen.Core
             //首先判断如果是增加则取得单据号,并且设置主表单据号的属性
             if (modelbill.DbOperationType == DbOperationType.DbotIns) modelbill.SetPropertyValue(modelbill.GetBillNoFieldName(), billNo);
             //设置子表中的单据号
-            foreach (List<ModelObjectBase> p in modeldata.BodyList)
+            if (modeldata.BodyList != null)
             {
-                dbr = SaveBodyListBillNo(p, billNo);
-                if (!dbr.Success)
+                foreach (List<ModelObjectBase> p in modeldata.BodyList)
                 {
-                    break;
+                    dbr = SaveBodyListBillNo(p, billNo);
+                    if (!dbr.Success)
+                    {
+                        break;
+                    }
                 }
             }
             return dbr;

@@ -277,12 +277,15 @@ namespace GarriFen.Core
                             break;
                     }
                 //保存细单的明细
-                    foreach (List<ModelObjectBase> bodydata in mod.BodyList)
+                    if (mod.BodyList != null)
                     {
-                        result = SaveBodyList(cmdList, db, idbConn, idbTran, bodydata);
-                        if (!result.Success)
+                        foreach (List<ModelObjectBase> bodydata in mod.BodyList)
                         {
-                            throw new ModelDbException(result.Message);
+                            result = SaveBodyList(cmdList, db, idbConn, idbTran, bodydata);
+                            if (!result.Success)
+                            {
+                                throw new ModelDbException(result.Message);
+                            }
                         }
                     }
                 }

@@ -14,7 +14,7 @@ public class BillTests
     {
         var bill = new TestBill { BillNo = no, Customer = "Acme", YwType = type, LoginUserCode = "U1", DbOperationType = DbOperationType.DbotIns };
         var line = new TestBillLine { LineNo = "1", Item = "nut", DbOperationType = DbOperationType.DbotIns };
-        line.BodyList.Add(new List<ModelObjectBase> { new TestBillNote { LineNo = "1", NoteNo = "1", DbOperationType = DbOperationType.DbotIns } });
+        line.BodyList.Add(new List<ModelObjectBase> { new TestBillNote { LineNo = "1", NoteNo = "1", DbOperationType = DbOperationType.DbotIns, BodyList = null } });
         bill.BodyList.Add(new List<ModelObjectBase> { line });
         return bill;
     }
@@ -33,7 +33,7 @@ public class BillTests
         Assert.Equal(1L, Scalar("select count(*) from TBillLine where BillNo=@p0", first.BillNo));
         Assert.Equal(1L, Scalar("select count(*) from TBillNote where BillNo=@p0", first.BillNo));
 
-        var update = new TestBill { BillNo = first.BillNo, Customer = "Beta", YwType = "J5", DbOperationType = DbOperationType.DbotUpd };
+        var update = new TestBill { BillNo = first.BillNo, Customer = "Beta", YwType = "J5", DbOperationType = DbOperationType.DbotUpd, BodyList = null };
         result = new ModelObjectDBBill().Save(update);
         Assert.True(result.Success, result.Message);
         update.Customer = "Gamma";

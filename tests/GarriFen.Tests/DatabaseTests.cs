@@ -42,7 +42,8 @@ public class DatabaseTests
     {
         var bill = Bill("J2-1");
         var first = Line("J2-1", "1", "nut");
-        first.BodyList.Add(new List<ModelObjectBase> { new TestBillNote { BillNo = "J2-1", LineNo = "1", NoteNo = "1", Text = "n", DbOperationType = DbOperationType.DbotIns } });
+        // A null BodyList is a row with no details of its own.
+        first.BodyList.Add(new List<ModelObjectBase> { new TestBillNote { BillNo = "J2-1", LineNo = "1", NoteNo = "1", Text = "n", DbOperationType = DbOperationType.DbotIns, BodyList = null } });
         bill.BodyList.Add(new List<ModelObjectBase> { first, Line("J2-1", "2", "bolt") });
         DBResult result = new ModelObjectDB().Save(bill);
         Assert.True(result.Success, result.Message);
@@ -52,8 +53,10 @@ public class DatabaseTests
 
         var again = Bill("J2-1", DbOperationType.DbotUpd);
         again.Customer = "Beta";
+        var pin = Line("J2-1", "3", "pin");
+        pin.BodyList = null;
         again.BodyList.Add(new List<ModelObjectBase> {
-            Line("J2-1", "1", "washer", DbOperationType.DbotUpd), Line("J2-1", "2", null, DbOperationType.DbotDel), Line("J2-1", "3", "pin") });
+            Line("J2-1", "1", "washer", DbOperationType.DbotUpd), Line("J2-1", "2", null, DbOperationType.DbotDel), pin });
         result = new ModelObjectDB_Base().Save(again);
         Assert.True(result.Success, result.Message);
         Assert.Equal("Beta", Scalar("select Customer from TBill where BillNo=@p0", "J2-1"));
