@@ -587,8 +587,7 @@ namespace GarriFen.Core
         }
 
         /// <summary>
-        /// Extension fields join SET when needInsert() is true, not needEdit(). A primary key whose
-        /// flags include Insert therefore shows up in both SET and WHERE.
+        /// Extension fields join SET when needEdit() is true and they are not keys; keys join WHERE.
         /// </summary>
         public override string GenUpdateSql()
         {
@@ -639,7 +638,7 @@ namespace GarriFen.Core
             {
                 foreach (ExtendData ed in ExtendDataList)
                 {
-                    if (ed.MDB.needInsert())
+                    if (ed.MDB.needEdit() && !ed.MDB.IsPrimary)
                     {
                         if (FieldText.Length != 0)
                         {

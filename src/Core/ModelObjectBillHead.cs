@@ -32,10 +32,8 @@ namespace GarriFen.Core
             set
             {
                 string[] uiStatusArray = new string[] { "0", "I", "E", "D" };
-                // The value passes only if one of "0", "I", "E", "D" contains it, so "" is
-                // accepted and so is a lowercase-free substring match. A null value throws
-                // ArgumentNullException from Contains.
-                int temp = uiStatusArray.Where(s => s.Contains(value)).Count();
+                // The value passes only if it equals one of "0", "I", "E", "D".
+                int temp = uiStatusArray.Where(s => s == value).Count();
                 if (temp == 0)
                 {
                     throw new Exception("ModelUIStatus的值不合法!");

@@ -68,9 +68,10 @@ namespace GarriFen.Core
             catch (Exception e)
             {
                 dbr.Success = false;
-                // ModelDbException messages are not copied here; dbr already holds the failing
-                // result's message when one was thrown after a nested call.
+                // A ModelDbException carries the readable reason, such as a missing bill number;
+                // anything else gives its full text.
                 if (!(e is ModelDbException)) dbr.Message = e.ToString();
+                else dbr.Message = e.Message;
             }
             return dbr;
         }

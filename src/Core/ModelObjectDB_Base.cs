@@ -369,20 +369,22 @@ namespace GarriFen.Core
 
                 try
                 {
-                    DbCommand cmd;
                     foreach (string strsql in sqllist)
                     {
-                        DbCommand ccmd = db.GetSqlStringCommand(strsql);
-                        // Each extra statement is run as given, with no parameters, before the
-                        // main delete.
-                        db.ExecuteNonQuery(ccmd, idbTran);
+                        using (DbCommand ccmd = db.GetSqlStringCommand(strsql))
+                        {
+                            // Each extra statement is run as given, with no parameters, before the
+                            // main delete.
+                            db.ExecuteNonQuery(ccmd, idbTran);
+                        }
                     }
 
-                    cmd = db.GetSqlStringCommand(modeldata.GenDeleteSql());
+                    using (DbCommand cmd = db.GetSqlStringCommand(modeldata.GenDeleteSql()))
+                    {
+                        SetDbParam(modeldata, db, cmd);
 
-                    SetDbParam(modeldata, db, cmd);
-
-                    db.ExecuteNonQuery(cmd, idbTran);
+                        db.ExecuteNonQuery(cmd, idbTran);
+                    }
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
@@ -433,15 +435,18 @@ namespace GarriFen.Core
 
                 try
                 {
-                    DbCommand cmd;
                     foreach (string strsql in sqllist)
                     {
-                        DbCommand ccmd = db.GetSqlStringCommand(strsql);
-                        db.ExecuteNonQuery(ccmd, idbTran);
+                        using (DbCommand ccmd = db.GetSqlStringCommand(strsql))
+                        {
+                            db.ExecuteNonQuery(ccmd, idbTran);
+                        }
                     }
-                    cmd = db.GetSqlStringCommand(modeldata.GenDeleteSql(USERID));
-                    SetDbParam(modeldata, db, cmd);
-                    db.ExecuteNonQuery(cmd, idbTran);
+                    using (DbCommand cmd = db.GetSqlStringCommand(modeldata.GenDeleteSql(USERID)))
+                    {
+                        SetDbParam(modeldata, db, cmd);
+                        db.ExecuteNonQuery(cmd, idbTran);
+                    }
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
