@@ -16,7 +16,7 @@ namespace GarriFen.Core
         
 
         private string _updParamName = string.Empty;
-        private string _upFielddName = string.Empty;
+        private string _updFieldName = string.Empty;
         private string _insParamName = string.Empty;
         private string _insFieldName = string.Empty;
         private string _delParamName = string.Empty;
@@ -54,12 +54,12 @@ namespace GarriFen.Core
         {
             get
             {
-                return _upFielddName;
+                return _updFieldName;
             }
 
             set
             {
-                _upFielddName = value;
+                _updFieldName = value;
             }
         }
         public string UpdParamName
@@ -148,7 +148,7 @@ namespace GarriFen.Core
         /// </summary>
         bool need(ModelDBOprationType mot)
         {
-            if ((int)mot == (((int)mot) & ((int)MDBType))) return true;
+            if (mot == (mot & MDBType)) return true;
             else return false;
         }
     }

@@ -65,7 +65,6 @@ namespace GarriFen.Core
             StringBuilder FieldName = new StringBuilder();
             StringBuilder ParaName = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -80,7 +79,7 @@ namespace GarriFen.Core
 
                         // A property may carry several ModelDBAttribute instances, and each one
                         // that passes adds its own column.
-                        if ((int)ModelDBOprationType.Insert == (((int)ModelDBOprationType.Insert) & ((int)attribute.MDBType)))
+                        if (attribute.needInsert())
                         {
                             if (FieldName.Length != 0)
                             {
@@ -117,7 +116,6 @@ namespace GarriFen.Core
             StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -129,7 +127,7 @@ namespace GarriFen.Core
                     if (attr is ModelDBAttribute)
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
-                        if ((int)ModelDBOprationType.Edit == (((int)ModelDBOprationType.Edit) & ((int)attribute.MDBType)))
+                        if (attribute.needEdit())
                         {
 
                             FieldName_Tmp = attribute.UpdFieldName == string.Empty ? prop.Name : attribute.UpdFieldName;
@@ -174,10 +172,8 @@ namespace GarriFen.Core
         /// </summary>
         public virtual string GenDeleteSql()
         {
-            StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -189,7 +185,7 @@ namespace GarriFen.Core
                     if (attr is ModelDBAttribute)
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
-                        if ((int)ModelDBOprationType.Delete == (((int)ModelDBOprationType.Delete) & ((int)attribute.MDBType)))
+                        if (attribute.needDelete())
                         {
                             FieldName_Tmp = attribute.DelFieldName == string.Empty ? prop.Name : attribute.DelFieldName;
                             ParamName_Tmp = attribute.DelParamName == string.Empty ? prop.Name : attribute.DelParamName;
@@ -224,10 +220,8 @@ namespace GarriFen.Core
         /// </summary>
         public virtual string GenDeleteSql(string USERID)
         {
-            StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -239,7 +233,7 @@ namespace GarriFen.Core
                     if (attr is ModelDBAttribute)
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
-                        if ((int)ModelDBOprationType.Delete == (((int)ModelDBOprationType.Delete) & ((int)attribute.MDBType)))
+                        if (attribute.needDelete())
                         {
                             FieldName_Tmp = attribute.DelFieldName == string.Empty ? prop.Name : attribute.DelFieldName;
                             ParamName_Tmp = attribute.DelParamName == string.Empty ? prop.Name : attribute.DelParamName;
@@ -470,9 +464,9 @@ namespace GarriFen.Core
             if (dic.ContainsKey(Name))
             {//有主键
                 
-                // Mask 7 keeps the low three flag bits. A key whose flags have none of them is
-                // dropped and not added at all.
-                if (((int)dic[Name]&7) > 0)
+                // A key whose flags have none of the insert, edit and delete bits is dropped and
+                // not added at all.
+                if ((dic[Name] & ModelDBOprationType.All) > 0)
                 {
                     AddExtendDate(Name, Value, true, dic[Name]);  
                 }
@@ -525,7 +519,6 @@ namespace GarriFen.Core
             StringBuilder FieldName = new StringBuilder();
             StringBuilder ParaName = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -538,7 +531,7 @@ namespace GarriFen.Core
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
 
-                        if ((int)ModelDBOprationType.Insert == (((int)ModelDBOprationType.Insert) & ((int)attribute.MDBType)))
+                        if (attribute.needInsert())
                         {
                             if (FieldName.Length != 0)
                             {
@@ -594,7 +587,6 @@ namespace GarriFen.Core
             StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -606,7 +598,7 @@ namespace GarriFen.Core
                     if (attr is ModelDBAttribute)
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
-                        if ((int)ModelDBOprationType.Edit == (((int)ModelDBOprationType.Edit) & ((int)attribute.MDBType)))
+                        if (attribute.needEdit())
                         {
 
                             FieldName_Tmp = attribute.UpdFieldName == string.Empty ? prop.Name : attribute.UpdFieldName;
@@ -672,10 +664,8 @@ namespace GarriFen.Core
         /// </summary>
         public override string GenDeleteSql()
         {
-            StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -734,10 +724,8 @@ namespace GarriFen.Core
         /// </summary>
         public override string GenDeleteSql(string USERID)
         {
-            StringBuilder FieldText = new StringBuilder();
             StringBuilder WhereText = new StringBuilder();
             StringBuilder SQL = new StringBuilder();
-            string AttributeName = string.Empty;
             string FieldName_Tmp = string.Empty;
             string ParamName_Tmp = string.Empty;
 
@@ -749,7 +737,7 @@ namespace GarriFen.Core
                     if (attr is ModelDBAttribute)
                     {
                         ModelDBAttribute attribute = (ModelDBAttribute)attr;
-                        if ((int)ModelDBOprationType.Delete == (((int)ModelDBOprationType.Delete) & ((int)attribute.MDBType)))
+                        if (attribute.needDelete())
                         {
                             FieldName_Tmp = attribute.DelFieldName == string.Empty ? prop.Name : attribute.DelFieldName;
                             ParamName_Tmp = attribute.DelParamName == string.Empty ? prop.Name : attribute.DelParamName;
@@ -798,35 +786,29 @@ namespace GarriFen.Core
         public void Copy(ModelObjectBase tar)
         {
             PropertyDescriptorCollection props = TypeDescriptor.GetProperties(this);
-            PropertyDescriptorCollection props1 = TypeDescriptor.GetProperties(tar);
+            PropertyDescriptorCollection tarProps = TypeDescriptor.GetProperties(tar);
             string source = string.Empty;
             string dest = string.Empty;
-            string sFieldName_Tmp = string.Empty;
-            string dFieldName_Tmp = string.Empty;
-            bool ismatch = false;
-            foreach (PropertyDescriptor A in props)
+            foreach (PropertyDescriptor sourceProp in props)
             {
-                ismatch = false;
-                foreach (PropertyDescriptor B in props1)
+                foreach (PropertyDescriptor destProp in tarProps)
                 {
-                    foreach (System.Attribute s in A.Attributes)
+                    foreach (System.Attribute s in sourceProp.Attributes)
                     {
                         if (s is ModelDBAttribute)
                         {
-                            foreach (System.Attribute d in B.Attributes)
+                            foreach (System.Attribute d in destProp.Attributes)
                             {
                                 if (d is ModelDBAttribute)
                                 {
                                     ModelDBAttribute sattribute = (ModelDBAttribute)s;
                                     ModelDBAttribute dattribute = (ModelDBAttribute)d;
-                                    source = sattribute.InsFieldName == string.Empty ? A.Name : sattribute.InsFieldName;
-                                    dest = dattribute.InsFieldName == string.Empty ? B.Name : dattribute.InsFieldName;
+                                    source = sattribute.InsFieldName == string.Empty ? sourceProp.Name : sattribute.InsFieldName;
+                                    dest = dattribute.InsFieldName == string.Empty ? destProp.Name : dattribute.InsFieldName;
                                     // The copy runs once per matching attribute pair, so a
                                     // property with two attributes may be written twice.
-                                    if (source == dest) B.SetValue(tar, A.GetValue(this));
-                                    ismatch = true;
+                                    if (source == dest) destProp.SetValue(tar, sourceProp.GetValue(this));
                                 }
-                                else { continue; }
                             }
                         }
                     }
