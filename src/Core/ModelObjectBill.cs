@@ -85,17 +85,17 @@ namespace GarriFen.Core
         public virtual void TimeMarkNext() 
         {
             // An empty name turns this into a no-op, which is how body rows opt out of time marks.
-            string AddTimeMarkTiledName = GetTimeMarkFieldName();
-            if (!string.IsNullOrEmpty(AddTimeMarkTiledName))
+            string timeMarkFieldName = GetTimeMarkFieldName();
+            if (!string.IsNullOrEmpty(timeMarkFieldName))
             {
                 // Convert.ToInt32 throws on a non-numeric string. An empty mark becomes an empty
                 // string and throws as well, so the mark must already hold a number before it is
                 // incremented.
-                int TimeMarkvalue = Convert.ToInt32(GetValue(AddTimeMarkTiledName));
-                TimeMarkvalue++;
+                int timeMarkValue = Convert.ToInt32(GetValue(timeMarkFieldName));
+                timeMarkValue++;
                 // The new value is stored through SetValue, so it always lands in the extend data
                 // and never on a typed property, even when one exists.
-                SetValue(AddTimeMarkTiledName, TimeMarkvalue.ToString());
+                SetValue(timeMarkFieldName, timeMarkValue.ToString());
             }
         }
         
@@ -182,21 +182,21 @@ namespace GarriFen.Core
                     return dResult;
                 }
 
-                ModelDBAttribute DB;
+                ModelDBAttribute attribute;
 
-                DbCommand updateCmd = null;
+                DbCommand selectCmd = null;
                 //获取字段名称
                 string DB_FieldName = string.Empty;
                 //获取传递参数名称
                 string DB_ParamName = string.Empty;
 
                 #region SqlCommand构造
-                StringBuilder sbinsert = new StringBuilder();
-                StringBuilder sbinsertWhere = new StringBuilder();
+                StringBuilder sbSelect = new StringBuilder();
+                StringBuilder sbSelectWhere = new StringBuilder();
                 // The stored mark is converted to bigint so that a rowversion-style column can be
                 // compared numerically with the value held in memory.
-                sbinsert.Append("select  convert(bigint ," + DB_TimeMark_FieldName + ") from " + this.TableName);
-                sbinsert.Append(" where ");
+                sbSelect.Append("select  convert(bigint ," + DB_TimeMark_FieldName + ") from " + this.TableName);
+                sbSelect.Append(" where ");
                 //获取该集合
                 PropertyDescriptorCollection pdc = TypeDescriptor.GetProperties(this);
                 foreach (PropertyDescriptor property in pdc)
@@ -205,19 +205,19 @@ namespace GarriFen.Core
                     {
                         if (attr is ModelDBAttribute)
                         {
-                            DB = (ModelDBAttribute)attr;
-                            // Bit 2 of MDBType marks a property that takes part in updates. Only
-                            // those properties can contribute key columns to the WHERE clause.
-                            if ((2 & (int)DB.MDBType) == 2)
+                            attribute = (ModelDBAttribute)attr;
+                            // Only properties that take part in updates can contribute key columns
+                            // to the WHERE clause.
+                            if (attribute.needEdit())
                             {
-                                DB_FieldName = DB.UpdFieldName == string.Empty ? property.Name : DB.UpdFieldName;
-                                DB_ParamName = DB.UpdParamName == string.Empty ? property.Name : DB.UpdParamName;
-                                if (DB.IsPrimary)
+                                DB_FieldName = attribute.UpdFieldName == string.Empty ? property.Name : attribute.UpdFieldName;
+                                DB_ParamName = attribute.UpdParamName == string.Empty ? property.Name : attribute.UpdParamName;
+                                if (attribute.IsPrimary)
                                 {
                                     // Key conditions are joined with " and ". If no key exists,
                                     // the SQL ends in "where " and fails when it runs.
-                                    if (sbinsertWhere.Length != 0) sbinsertWhere.Append(" and ");
-                                    sbinsertWhere.Append(DB_FieldName + "=@" + DB_ParamName);
+                                    if (sbSelectWhere.Length != 0) sbSelectWhere.Append(" and ");
+                                    sbSelectWhere.Append(DB_FieldName + "=@" + DB_ParamName);
                                 }
                             }
                         }
@@ -229,19 +229,19 @@ namespace GarriFen.Core
                     {
                         if (ed.MDB.IsPrimary)
                         {
-                            if (sbinsertWhere.Length != 0) sbinsertWhere.Append(" and ");
+                            if (sbSelectWhere.Length != 0) sbSelectWhere.Append(" and ");
                             // Extended names are bracketed as column names, but the same name is
                             // also used unbracketed as the parameter name, so it must be a valid
                             // identifier.
-                            sbinsertWhere.Append("[" + ed.Name + "]=@" + ed.Name);
+                            sbSelectWhere.Append("[" + ed.Name + "]=@" + ed.Name);
                         }
                     }
                 }
-                sbinsert.Append(sbinsertWhere.ToString());
+                sbSelect.Append(sbSelectWhere.ToString());
 
-                updateCmd = db.GetSqlStringCommand(sbinsert.ToString());
-                updateCmd.Connection = (System.Data.Common.DbConnection)idbConn;
-                updateCmd.Transaction = (System.Data.Common.DbTransaction)idbTran;
+                selectCmd = db.GetSqlStringCommand(sbSelect.ToString());
+                selectCmd.Connection = (System.Data.Common.DbConnection)idbConn;
+                selectCmd.Transaction = (System.Data.Common.DbTransaction)idbTran;
                 #endregion
                 // Parameters are added in a second pass over the same properties, so names match
                 // the placeholders built above one for one.
@@ -251,19 +251,16 @@ namespace GarriFen.Core
                     {
                         if (attr is ModelDBAttribute)
                         {
-                            DB = (ModelDBAttribute)attr;
+                            attribute = (ModelDBAttribute)attr;
                             //IsPrimary为True时，没有组合Update语句，所有判断只需要到IsPrimary
-                            if ((2 & (int)DB.MDBType) == 2)
+                            if (attribute.needEdit())
                             {
                                 #region
-                                DB_FieldName = DB.UpdFieldName == string.Empty ? property.Name : DB.UpdFieldName;
-                                DB_ParamName = DB.UpdParamName == string.Empty ? property.Name : DB.UpdParamName;
-                                if (DB.IsPrimary)
+                                if (attribute.IsPrimary)
                                 {
-                                    DB_ParamName = DB.UpdParamName == string.Empty ? property.Name : DB.UpdParamName;
+                                    DB_ParamName = attribute.UpdParamName == string.Empty ? property.Name : attribute.UpdParamName;
                                     DbType tempDbType = TypeConvertUtil.ConverTypeToDbType(property.PropertyType);
-                                    object obj = property.GetValue(this);
-                                    db.AddInParameter(updateCmd, "@" + DB_ParamName, tempDbType, property.GetValue(this));
+                                    db.AddInParameter(selectCmd, "@" + DB_ParamName, tempDbType, property.GetValue(this));
                                 }
                                 #endregion
                             }
@@ -279,20 +276,20 @@ namespace GarriFen.Core
                         {
                             // Extended key values are always bound as strings, whatever the type
                             // of the column.
-                            db.AddInParameter(updateCmd, "@" + ed.Name, System.Data.DbType.String, ed.Value);
+                            db.AddInParameter(selectCmd, "@" + ed.Name, System.Data.DbType.String, ed.Value);
                         }
                     }
                 }
                 // The command is only recorded in listCmd. It runs right away below, inside the
                 // caller's transaction.
-                if (listCmd != null) listCmd.Add(updateCmd);
+                if (listCmd != null) listCmd.Add(selectCmd);
                 // If no row matches, ExecuteScalar returns null, which converts to 0. The check
                 // then passes only when the in-memory mark is also 0 or empty.
-                object obj1 = updateCmd.ExecuteScalar();
-                object obj2 = this.GetPropertyValue(this.GetTimeMarkFieldName());
+                object dbTimeMark = selectCmd.ExecuteScalar();
+                object timeMark = this.GetPropertyValue(this.GetTimeMarkFieldName());
                 // The check compares decimals, so a mark of "5" and a stored value of 5 count as
                 // equal. A non-numeric mark in memory throws here.
-                if (Convert.ToDecimal(obj1) != Convert.ToDecimal(obj2))
+                if (Convert.ToDecimal(dbTimeMark) != Convert.ToDecimal(timeMark))
                 {
                     dResult.Success = false;
                     dResult.Message = "数据已被其他人修改!请刷新后重试!";
@@ -369,36 +366,32 @@ namespace GarriFen.Core
             }
             try
             {
-                DbCommand dbBCDI = db.GetStoredProcCommand(prcName);
-                dbBCDI.Connection = (System.Data.Common.DbConnection)idbConn;
-                dbBCDI.Transaction = (System.Data.Common.DbTransaction)idbTran;
-                dbBCDI.Parameters.Clear();
+                DbCommand procCmd = db.GetStoredProcCommand(prcName);
+                procCmd.Connection = (System.Data.Common.DbConnection)idbConn;
+                procCmd.Transaction = (System.Data.Common.DbTransaction)idbTran;
+                procCmd.Parameters.Clear();
                 // A missing bill number gives an empty string here, not null, because
                 // GetPropertyValue falls back to string.Empty.
-                db.AddInParameter(dbBCDI, "ps_BillNo", DbType.String, GetPropertyValue(GetBillNoFieldName()).ToString());
-                db.AddInParameter(dbBCDI, "ps_YwType", DbType.String, strYwType);
-                // operatorid is filled from the head but never passed to the procedure. Only code
-                // and name are sent.
-                decimal operatorid;
-                operatorid = 0;
+                db.AddInParameter(procCmd, "ps_BillNo", DbType.String, GetPropertyValue(GetBillNoFieldName()).ToString());
+                db.AddInParameter(procCmd, "ps_YwType", DbType.String, strYwType);
+                // Only the head's user code and name are sent.
                 string opercode = string.Empty;
                 string opername = string.Empty;
                 if (this is ModelObjectBillHead)
                 {
                     ModelObjectBillHead bb = (ModelObjectBillHead)this;
-                    operatorid = bb.LoginUserID;
                     opercode = bb.LoginUserCode;
                     opername = bb.LoginUserName;
                 }
-                db.AddInParameter(dbBCDI, "ps_UserCode", DbType.String, opercode);
-                db.AddInParameter(dbBCDI, "ps_UserName", DbType.String, opername);
-                db.AddOutParameter(dbBCDI, "pi_Result", DbType.Int32, 32);
-                db.AddOutParameter(dbBCDI, "ps_Message", DbType.String, 2000);
-                dbBCDI.ExecuteNonQuery();
+                db.AddInParameter(procCmd, "ps_UserCode", DbType.String, opercode);
+                db.AddInParameter(procCmd, "ps_UserName", DbType.String, opername);
+                db.AddOutParameter(procCmd, "pi_Result", DbType.Int32, 32);
+                db.AddOutParameter(procCmd, "ps_Message", DbType.String, 2000);
+                procCmd.ExecuteNonQuery();
                 // Only a result of exactly 1 counts as success. Any other value, or a DBNull,
                 // becomes failure.
-                dResult.Success = Convert.ToInt32(db.GetParameterValue(dbBCDI, "pi_Result")) == 1;
-                dResult.Message = Convert.ToString(db.GetParameterValue(dbBCDI, "ps_Message"));
+                dResult.Success = Convert.ToInt32(db.GetParameterValue(procCmd, "pi_Result")) == 1;
+                dResult.Message = Convert.ToString(db.GetParameterValue(procCmd, "ps_Message"));
                 if (!dResult.Success)
                 {
                     // This exception is thrown so the catch below keeps the procedure's own
@@ -484,7 +477,7 @@ namespace GarriFen.Core
             int retValue = 0;
             // A value that cannot be converted returns 0, so 0 cannot be told apart from bad
             // input.
-            bool isConver = isNumberic(strValue, out retValue);
+            isNumberic(strValue, out retValue);
             return retValue;
         }
 
@@ -492,7 +485,7 @@ namespace GarriFen.Core
         {
             string strValue = GetPropertyValue(propertyname).ToString();
             decimal retValue = 0;
-            bool isConver = isDecimal(strValue, out retValue);
+            isDecimal(strValue, out retValue);
             return retValue;
         }
         protected bool isNumberic(string message, out int result)
@@ -538,8 +531,7 @@ namespace GarriFen.Core
         {
             try
             {
-                decimal decValue = Convert.ToDecimal(GetValue(propertyname));
-                return decValue;
+                return Convert.ToDecimal(GetValue(propertyname));
             }
             catch
             {
@@ -591,8 +583,6 @@ namespace GarriFen.Core
             //循环传入数据集的所有列，设置同名属性的值
             for (int i = 0; i < reader.FieldCount; i++)
             {
-                string strColName = reader.GetName(i);
-                string strValue = Convert.ToString(reader.GetValue(i));
                 try
                 {
                     // Every column is passed as a string, so typed non-string properties fail to
@@ -703,7 +693,6 @@ namespace GarriFen.Core
             //根据传过来table获取 所有的列（附加表的时候，实例化ModelObjectbill的所有属性都是动态获取的）其值肯定为空
             //但是会创建相同名称的附加对象，ExtendData。因此只需根据column名称获取dataRow的值对应传进去即可
             string[] columnlist = GetColumnsByDataTable(table);
-            int aa = table.Rows.Count;
             int i = 0;
             foreach (string item in columnlist)
             {
@@ -719,18 +708,16 @@ namespace GarriFen.Core
         //根据dataTable获取的所有列名
         public static string[] GetColumnsByDataTable(DataTable dt)
         {
-            string[] ColumnLasts = null;
+            string[] columnNames = null;
             if (dt.Columns.Count > 0)
             {
-                int j = 0;
-                j = dt.Columns.Count;
-                ColumnLasts = new string[j];
+                columnNames = new string[dt.Columns.Count];
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {
-                    ColumnLasts[i] = dt.Columns[i].ColumnName;
+                    columnNames[i] = dt.Columns[i].ColumnName;
                 }
             }
-            return ColumnLasts;
+            return columnNames;
         }
 
         //赋值保存列SetValue
@@ -745,7 +732,7 @@ namespace GarriFen.Core
                         this.SetExtendValue(kvp.Key, "");
                     }
                     else
-                        this.SetExtendValue(kvp.Key, kvp.Value.ToString());
+                        this.SetExtendValue(kvp.Key, kvp.Value);
                 }
                 catch (NullReferenceException nullEx)
                 {
@@ -808,7 +795,7 @@ namespace GarriFen.Core
             // This replaces the instance created above, which only guarantees that T has a
             // parameterless constructor.
             obj = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(str);
-            return (T)obj;
+            return obj;
         }
 
         //该方法实现了对ModelObject里面 附加表的每个列（只返回不为空的值）赋值操作
