@@ -33,8 +33,7 @@ namespace GarriFen.Core
             {
                 string[] uiStatusArray = new string[] { "0", "I", "E", "D" };
                 // The value passes only if it equals one of "0", "I", "E", "D".
-                int temp = uiStatusArray.Where(s => s == value).Count();
-                if (temp == 0)
+                if (!uiStatusArray.Contains(value))
                 {
                     throw new Exception("ModelUIStatus的值不合法!");
                 }
