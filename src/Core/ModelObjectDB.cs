@@ -54,7 +54,7 @@ namespace GarriFen.Core
             using (DbConnection dbConn = db.CreateConnection())
             {
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -84,7 +84,7 @@ namespace GarriFen.Core
                     result.Message = "数据保存成功";
                     // The success message is logged only for the default database. Errors are
                     // logged for every database.
-                    if (String.IsNullOrWhiteSpace(dbname)) LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    if (String.IsNullOrWhiteSpace(dbname)) LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -98,7 +98,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -355,7 +355,7 @@ namespace GarriFen.Core
             {
 
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -377,7 +377,7 @@ namespace GarriFen.Core
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
-                    LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -389,7 +389,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -420,7 +420,7 @@ namespace GarriFen.Core
             using (DbConnection dbConn = db.CreateConnection())
             {
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -439,7 +439,7 @@ namespace GarriFen.Core
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
-                    LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -451,7 +451,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -499,7 +499,7 @@ namespace GarriFen.Core
                         {
                             // This is a flag test, so a property may be marked for more than one
                             // operation.
-                            if ((int)ModelDBOprationType.Insert == ((int)ModelDBOprationType.Insert & (int)mdb.MDBType))
+                            if (mdb.needInsert())
                             {
                                 // An empty parameter name falls back to the property name.
                                 strParamName = mdb.InsParamName == string.Empty ? p.Name : mdb.InsParamName;
@@ -509,7 +509,7 @@ namespace GarriFen.Core
                         }
                         else if (data.DbOperationType == DbOperationType.DbotUpd)
                         {
-                            if ((int)ModelDBOprationType.Edit == ((int)ModelDBOprationType.Edit & (int)mdb.MDBType))
+                            if (mdb.needEdit())
                             {
                                 strParamName = mdb.UpdParamName == string.Empty ? p.Name : mdb.UpdParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -518,7 +518,7 @@ namespace GarriFen.Core
                         }
                         else //删除
                         {
-                            if ((int)ModelDBOprationType.Delete == ((int)ModelDBOprationType.Delete & (int)mdb.MDBType))
+                            if (mdb.needDelete())
                             {
                                 strParamName = mdb.DelParamName == string.Empty ? p.Name : mdb.DelParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);

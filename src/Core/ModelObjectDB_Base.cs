@@ -55,7 +55,7 @@ namespace GarriFen.Core
             {
 
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -87,7 +87,7 @@ namespace GarriFen.Core
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "数据保存成功";
-                    LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -101,7 +101,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -365,7 +365,7 @@ namespace GarriFen.Core
             {
 
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -388,7 +388,7 @@ namespace GarriFen.Core
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
-                    LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -400,7 +400,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -431,7 +431,7 @@ namespace GarriFen.Core
             using (DbConnection dbConn = db.CreateConnection())
             {
                 dbConn.Open();
-                IDbTransaction idbTran = (IDbTransaction)dbConn.BeginTransaction();
+                IDbTransaction idbTran = dbConn.BeginTransaction();
 
                 try
                 {
@@ -450,7 +450,7 @@ namespace GarriFen.Core
                     idbTran.Commit();
                     result.Success = true;
                     result.Message = "删除数据成功";
-                    LoggingUtil.Write(result.Message, "General", LogType.MessageType);
+                    LoggingUtil.Write(result.Message, LoggingCategory.General, LogType.MessageType);
                 }
                 catch (Exception e)
                 {
@@ -462,7 +462,7 @@ namespace GarriFen.Core
                         result.Message = e.ToString();
                     }
 
-                    LoggingUtil.Write(e.ToString(), "General", LogType.ErrorType);
+                    LoggingUtil.Write(e.ToString(), LoggingCategory.General, LogType.ErrorType);
 
                 }
                 finally
@@ -510,7 +510,7 @@ namespace GarriFen.Core
                         {
                             // This is a bit-flag test, so one property can be marked for several
                             // operations at once, for example insert and update.
-                            if ((int)ModelDBOprationType.Insert == ((int)ModelDBOprationType.Insert & (int)mdb.MDBType))
+                            if (mdb.needInsert())
                             {
                                 // An empty parameter name falls back to the property name.
                                 strParamName = mdb.InsParamName == string.Empty ? p.Name : mdb.InsParamName;
@@ -520,7 +520,7 @@ namespace GarriFen.Core
                         }
                         else if (data.DbOperationType == DbOperationType.DbotUpd)
                         {
-                            if ((int)ModelDBOprationType.Edit == ((int)ModelDBOprationType.Edit & (int)mdb.MDBType))
+                            if (mdb.needEdit())
                             {
                                 strParamName = mdb.UpdParamName == string.Empty ? p.Name : mdb.UpdParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -529,7 +529,7 @@ namespace GarriFen.Core
                         }
                         else //删除
                         {
-                            if ((int)ModelDBOprationType.Delete == ((int)ModelDBOprationType.Delete & (int)mdb.MDBType))
+                            if (mdb.needDelete())
                             {
                                 strParamName = mdb.DelParamName == string.Empty ? p.Name : mdb.DelParamName;
                                 cst = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
