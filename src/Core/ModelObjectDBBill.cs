@@ -85,7 +85,7 @@ namespace GarriFen.Core
             DBResult dbr = new DBResult();
             dbr.Success = true;
 
-            List<string> list = new List<string>();
+            List<string> savedBillNos = new List<string>();
 
             try
             {
@@ -95,10 +95,10 @@ namespace GarriFen.Core
                     string billno = modelbill.GetBillNoValue().ToString();
                     // Bills sharing a number get the after-save step only once; the first
                     // occurrence in dataList wins.
-                    if (list.Contains(billno))
+                    if (savedBillNos.Contains(billno))
                         continue;
                     else
-                        list.Add(billno);
+                        savedBillNos.Add(billno);
                      /* 插入后修改逻辑 */
                     dbr = modelbill.AfterSaveHandler(db, idbConn, idbTran, ref listCmd);
                     
