@@ -19,7 +19,7 @@ public class BillTests
         return bill;
     }
 
-    // J5: new bills get the next number, which every inserted row under them carries; a stale
+    // New bills get the next number, which every inserted row under them carries; a stale
     // TimeMark is refused with nothing written.
     [Fact]
     public void SaveNumbersNewBillsAndRefusesStaleTimeMarks()
@@ -43,7 +43,7 @@ public class BillTests
         Assert.Equal("Beta", Scalar("select Customer from TBill where BillNo=@p0", first.BillNo));
     }
 
-    // J6: the procedures get bill number, business type and the head's user; body rows need none;
+    // The procedures get bill number, business type and the head's user; body rows need none;
     // a missing procedure or an answer other than 1 fails with a message.
     [Fact]
     public void DeleteProceduresGetTheBillAndTheHeadsUser()

@@ -36,7 +36,7 @@ public class DatabaseTests
         return new TestBillLine { BillNo = no, LineNo = line, Item = item, DbOperationType = type };
     }
 
-    // J2: head and every body list, at any depth, are written by each row's DbOperationType.
+    // Head and every body list, at any depth, are written by each row's DbOperationType.
     [Fact]
     public void SaveWritesHeadAndNestedDetails()
     {
@@ -88,7 +88,7 @@ public class DatabaseTests
         Assert.Equal(0L, Scalar("select count(*) from TBill where BillNo=@p0", "J2-4"));
     }
 
-    // J3: the extra statements run, then the row is deleted by its keys, in one transaction.
+    // The extra statements run, then the row is deleted by its keys, in one transaction.
     [Fact]
     public void DeleteRunsTheStatementsThenDeletesByKeys()
     {
@@ -107,7 +107,7 @@ public class DatabaseTests
         Assert.Equal(1L, Scalar("select count(*) from TBill where BillNo=@p0", "J3-2"));
     }
 
-    // J4: ISDELETE=1, DELETETIME and DELETEUSER are set on the row.
+    // ISDELETE=1, DELETETIME and DELETEUSER are set on the row.
     [Fact]
     public void SoftDeleteMarksTheRow()
     {
@@ -117,7 +117,7 @@ public class DatabaseTests
         Assert.Equal("1 O'Neil 1", Scalar("select concat_ws(' ', ISDELETE, DELETEUSER, DELETETIME is not null) from TBill where BillNo=@p0", "J4-1"));
     }
 
-    // J7: SetValue(db, json) reads the table's columns; savable ones are saved, a timestamp is not.
+    // SetValue(db, json) reads the table's columns; savable ones are saved, a timestamp is not.
     [Fact]
     public void SetValueFromJsonFollowsTheTableColumns()
     {

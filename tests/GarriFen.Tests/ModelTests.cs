@@ -6,7 +6,7 @@ using Xunit;
 
 public class ModelTests
 {
-    // J1: statements list the [ModelDB] columns by their flags and names, then the extension fields.
+    // Statements list the [ModelDB] columns by their flags and names, then the extension fields.
     [Fact]
     public void GenSqlListsModelColumnsThenExtensionFields()
     {
@@ -44,7 +44,7 @@ public class ModelTests
         public string Name { get; set; }
     }
 
-    // J8: GetPKey keys become key fields, savable names insert/edit fields, the rest read-only.
+    // GetPKey keys become key fields, savable names insert/edit fields, the rest read-only.
     [Fact]
     public void AddExtendDateSortsKeysSavableAndReadOnlyNames()
     {
@@ -96,7 +96,7 @@ public class ModelTests
         Assert.Throws<ArgumentException>(() => from.SetSaveDic(other));
     }
 
-    // J7: values land on the typed property or else in the extension fields.
+    // Values land on the typed property or else in the extension fields.
     [Fact]
     public void FillAndReadABill()
     {
@@ -167,7 +167,7 @@ public class ModelTests
         Assert.Throws<Exception>(() => bill.SetPropertyValue("Missing", null));
     }
 
-    // J11: a status other than 0/I/E/D is refused.
+    // A status other than 0/I/E/D is refused.
     [Fact]
     public void ModelUIStatusTakesOnlyKnownStates()
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 public class ResultLoggingTests
 {
-    // J9: messages accumulate as the code says.
+    // Messages accumulate as the code says.
     [Fact]
     public void DBResultMessagesAccumulate()
     {
@@ -33,7 +33,7 @@ public class ResultLoggingTests
         Assert.Equal("done", info.Message);
     }
 
-    // J10: each entry reaches the program's log with its category, priority and severity.
+    // Each entry reaches the program's log with its category, priority and severity.
     [Fact]
     public void LoggingUtilWritesToTheTraceListeners()
     {
@@ -46,7 +46,7 @@ public class ResultLoggingTests
         }
     }
 
-    // J12: a DbParameter whose settings a caller can set and read.
+    // A DbParameter whose settings a caller can set and read.
     [Fact]
     public void CustomDbParamterKeepsItsSettings()
     {
